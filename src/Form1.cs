@@ -1097,7 +1097,15 @@ namespace PrineTra
                     //只有自己主页的相册才提供点击访问URL
                     if (CRegister.getuserType() == 0)
                     {
-                        Process.Start(itemvalue);
+                        // Where no program opens web addresses, the page is not shown and the run
+                        // still ends normally.
+                        try
+                        {
+                            Process.Start(itemvalue);
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
                 }
 
@@ -1634,7 +1642,13 @@ namespace PrineTra
                 //只有自己主页的相册才提供点击访问URL
                 if (CRegister.getuserType() == 0)
                 {
-                    Process.Start(itemvalue);
+                    try
+                    {
+                        Process.Start(itemvalue);
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
             CRegister.FrameWorkEnd();
