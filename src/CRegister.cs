@@ -86,8 +86,9 @@ namespace PrineTra
                 {
                     return -1;
                 }
+                int number = Int32.Parse(id.Value);
                 logins[id.Value] = cookies;
-                return Int32.Parse(id.Value);
+                return number;
             }
             catch (Exception)
             {
