@@ -110,10 +110,10 @@ class Site(BaseHTTPRequestHandler):
                            % (aid, name, count, owner, aid)
                            for aid, name, count in page_of(ALBUMS.get(owner, []), number(query, 'page'), 15))
         m = re.fullmatch(r'/photo/(\d+)/album-(\d+)', path)
-        if m and album(int(m.group(1)), int(m.group(2))):
-            owner, (aid, name, count) = int(m.group(1)), album(int(m.group(1)), int(m.group(2)))
-            return ''.join('<a class="photo-link" data-id="%d-%d" href="http://photo.renren.com/photo/%d/photo-%d-%d">'
-                           % (aid, k, owner, aid, k) for k in page_of(range(1, count + 1), number(query, 'curpage'), 20))
+        a = m and album(int(m.group(1)), int(m.group(2)))
+        if a:
+            return ''.join('<a class="photo-link" data-id="%d-%d" href="http://photo.renren.com/photo/%s/photo-%d-%d">'
+                           % (a[0], k, m.group(1), a[0], k) for k in page_of(range(1, a[2] + 1), number(query, 'curpage'), 20))
         m = re.fullmatch(r'/photo/(\d+)/photo-(\d+)-(\d+)', path)
         return self.photo_of(m and album(int(m.group(1)), int(m.group(2))), m and int(m.group(3)))
 
@@ -127,10 +127,10 @@ class Site(BaseHTTPRequestHandler):
                            % (m.group(1), aid, name, count)
                            for aid, name, count in page_of(PAGES.get(m.group(1), []), number(query, 'page'), 10))
         m = re.fullmatch(r'/(\w+)/album/(\d+)', path)
-        if m and album(m.group(1), int(m.group(2))):
-            aid, name, count = album(m.group(1), int(m.group(2)))
-            return ''.join('<a class="page-photo" href="/%s/photo/%d-%d">' % (m.group(1), aid, k)
-                           for k in page_of(range(1, count + 1), number(query, 'curpage'), 15))
+        a = m and album(m.group(1), int(m.group(2)))
+        if a:
+            return ''.join('<a class="page-photo" href="/%s/photo/%d-%d">' % (m.group(1), a[0], k)
+                           for k in page_of(range(1, a[2] + 1), number(query, 'curpage'), 15))
         m = re.fullmatch(r'/(\w+)/photo/(\d+)-(\d+)', path)
         return self.photo_of(m and album(m.group(1), int(m.group(2))), m and int(m.group(3)))
 
