@@ -732,18 +732,19 @@ namespace PrineTra
             this.btStop.Enabled = false;
 
             adsThread = new Thread(new ParameterizedThreadStart(this.BeginAdsThread));
-            adsThread.Start();
+            adsThread.Start(SynchronizationContext.Current);
         }
 
         private void BeginAdsThread(object obj)
         {
-            //加载广告页面并定时刷新
-            webBrowser1.Navigate(AdsUrl);
+            //加载广告页面并定时刷新；浏览器只在界面线程（obj为其同步上下文）上操作
+            ((SynchronizationContext)obj).Post(delegate { webBrowser1.Navigate(AdsUrl); }, null);
             System.Timers.Timer timer = new System.Timers.Timer();
             timer.AutoReset = true;//设置是执行一次（false）还是一直执行(true)； 
             timer.Interval = (double)20 * 60000;//设置执行时间间隔(毫秒)；1200000=(1000 * 60)*20=20分钟
             timer.Enabled = true;//是否执行System.Timers.Timer.Elapsed事件；  
             timer.Elapsed += new ElapsedEventHandler(timer_Elapsed);//绑定Elapsed事件  
+            timer.SynchronizingObject = this;//Elapsed在界面线程上执行
             timer.Start();
         }
 
@@ -867,6 +868,11 @@ namespace PrineTra
             {
                 if (oThread.IsAlive)
                 {
+                    // A suspended thread can't be aborted, so a paused download is resumed first.
+                    if ((oThread.ThreadState & System.Threading.ThreadState.Suspended) != 0)
+                    {
+                        oThread.Resume();
+                    }
                     oThread.Abort();
                 }
             }
@@ -953,6 +959,7 @@ namespace PrineTra
                 }
                 catch (Exception)
                 {
+                    myAlbums = null;
                     this.toolStripStatusLabel1.Text = "网络访问故障，请重新验证请求或暂时退出！";
                     Refresh();
                 }
@@ -1342,7 +1349,7 @@ namespace PrineTra
                         re2 = new Regex(CRegister.getsharePhotoRegex());
                     }
 
-                    MatchCollection mc2 = re2.Matches(content2);
+                    MatchCollection mc2 = re2.Matches(content2 ?? "");
 
                     if (mc2.Count != 0)
                     {
@@ -1390,6 +1397,7 @@ namespace PrineTra
                             catch (Exception)
                             {
                                 MessageBox.Show("相册图片目录创建失败！请停止运行");
+                                return;
                             }
 
                             // The pause is in seconds despite the field name: 3 means
@@ -1445,15 +1453,16 @@ namespace PrineTra
 
         private String getPhotoURL(String photolink)
         {
-            String url = null;
+            String url = "";
             String content = myGet(photolink);
             FileUtil.writeFileContent("vlaue.txt", content);
 
             Regex re = new Regex(CRegister.getlargeurlPhotoURLRegex());
-            MatchCollection mc = re.Matches(content);
+            MatchCollection mc = re.Matches(content ?? "");
             if (mc.Count != 0)
             {
-                // Only the last match is kept. With no match the result is null.
+                // Only the last match is kept. With no match, or a page that fails to load, the
+                // result is "", whose download then fails and is counted.
                 for (int i = 0; i < mc.Count; i++)
                 {
                     GroupCollection gc = mc[i].Groups;
@@ -1491,7 +1500,7 @@ namespace PrineTra
             String content = null;
             try
             {
-                request = (HttpWebRequest)WebRequest.Create(url);
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 
                 // Set the request(connect) method and it's parameter
                 request.Method = "GET";
@@ -1501,7 +1510,7 @@ namespace PrineTra
                 request.AllowAutoRedirect = true;
 
 
-                response = (HttpWebResponse)request.GetResponse();
+                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
 
                 // Cookies from every response are merged into the shared container, so later
                 // requests carry any session changes.
@@ -1528,8 +1537,9 @@ namespace PrineTra
                 Console.Write("对应的文件可能不存在。");
             }
 
-            // Null whenever the request or read fails. Callers pass this straight to
-            // Regex.Matches.
+            // Null whenever the request or read fails. The album-list callers pass this straight to
+            // Regex.Matches, whose exception they report as a network fault; the download thread
+            // reads it as an empty page.
             return content;
         }//myGet()
 
@@ -1538,7 +1548,7 @@ namespace PrineTra
             Stream o = null;
             try
             {
-                request = (HttpWebRequest)WebRequest.Create(url);
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 
                 // Set the request(connect) method and it's parameter
                 request.Method = "GET";
@@ -1550,7 +1560,7 @@ namespace PrineTra
                 request.AllowAutoRedirect = false;
 
 
-                response = (HttpWebResponse)request.GetResponse(); ;
+                HttpWebResponse response = (HttpWebResponse)request.GetResponse(); ;
 
                 if (response.Cookies.Count > 0)
                 {
@@ -1634,7 +1644,10 @@ namespace PrineTra
         {
             // Stops any running download before the ad thread is ended and CRegister is shut down.
             this.btStop_Click(null,null);
-            this.adsThread.Abort();
+            if (this.adsThread != null)
+            {
+                this.adsThread.Abort();
+            }
             //只有己方主页版本才提醒监视
             if (userType == 0)
             {

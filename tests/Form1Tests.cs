@@ -163,6 +163,41 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// Sends photo pages and the album's second page to a closed port, the rest to the site.
+        /// </summary>
+        private class PagesFail : IWebProxy
+        {
+            private readonly Uri site = ((WebProxy)WebRequest.DefaultWebProxy).Address;
+            public ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri page) { return page.AbsolutePath.Contains("/photo-") || page.Query == "?curpage=1" ? new Uri("http://127.0.0.1:1") : site; }
+            public bool IsBypassed(Uri page) { return false; }
+        }
+
+        [Fact]
+        public void PagesThatFailToLoadAreCountedAndTheDownloadEnds()
+        {
+            String dir = NewFolder();
+            using (Form1 form = LoggedIn())
+            {
+                SetText(form, "tBDir", dir);
+                Click(form, "btGetAlbumsNames_Click");
+                Call(form, "init2");
+                IWebProxy site = WebRequest.DefaultWebProxy;
+                WebRequest.DefaultWebProxy = new PagesFail();
+                try
+                {
+                    Call(form, "BeginDownLoadAlbums", Get(form, "myAlbums"));
+                }
+                finally
+                {
+                    WebRequest.DefaultWebProxy = site;
+                }
+                Assert.Equal(new[] { "log.txt" }, Directory.GetFiles(dir + "毕业旅行").Select(Path.GetFileName).ToArray());
+                Assert.StartsWith("免费版本不可下载。下载失败4张。", Status(form));
+            }
+        }
+
         [Fact]
         public void FailedPhotoIsLoggedAndCounted()
         {
