@@ -6,11 +6,9 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Text;
 using System.Threading;
-using System.Web;
 using System.Timers;
 using System.Drawing;
 using Microsoft.Win32;
-using PrineTra;
 using System.Diagnostics;
 
 namespace PrineTra
@@ -38,8 +36,6 @@ namespace PrineTra
         Thread oThread;
         Thread adsThread;
         int timemillions;
-        HttpWebRequest request;
-        HttpWebResponse response;
         String RenVersion;
         int userType;
         int LienceID;
@@ -741,7 +737,7 @@ namespace PrineTra
             ((SynchronizationContext)obj).Post(delegate { webBrowser1.Navigate(AdsUrl); }, null);
             System.Timers.Timer timer = new System.Timers.Timer();
             timer.AutoReset = true;//设置是执行一次（false）还是一直执行(true)； 
-            timer.Interval = (double)20 * 60000;//设置执行时间间隔(毫秒)；1200000=(1000 * 60)*20=20分钟
+            timer.Interval = 20 * 60000;//设置执行时间间隔(毫秒)；1200000=(1000 * 60)*20=20分钟
             timer.Enabled = true;//是否执行System.Timers.Timer.Elapsed事件；  
             timer.Elapsed += new ElapsedEventHandler(timer_Elapsed);//绑定Elapsed事件  
             timer.SynchronizingObject = this;//Elapsed在界面线程上执行
@@ -765,8 +761,7 @@ namespace PrineTra
         {
             if (btStart.InvokeRequired)
             {
-                resetDelegate resetInstance = new resetDelegate(reset);
-                this.Invoke(resetInstance, null);
+                this.Invoke(new resetDelegate(reset));
             }
             else
             {
@@ -775,8 +770,7 @@ namespace PrineTra
 
             if (btStop.InvokeRequired)
             {
-                resetDelegate resetDE = new resetDelegate(reset);
-                this.Invoke(resetDE);
+                this.Invoke(new resetDelegate(reset));
             }
             else
             {
@@ -785,8 +779,7 @@ namespace PrineTra
 
             if (btPass.InvokeRequired)
             {
-                resetDelegate resetDE = new resetDelegate(reset);
-                this.Invoke(resetDE);
+                this.Invoke(new resetDelegate(reset));
             }
             else
             {
@@ -1155,10 +1148,10 @@ namespace PrineTra
             int num = getUserAlbumsCount(content);
             // Pages are numbered from 0, and one more page is requested than full pages exist. For
             // example, num=30 gives pages 0..2 with page 2 empty, and num=14 gives page 0 only.
-            int totalpage = (int)(num / albumsEveryPageCount) + 1;
+            int totalpage = num / albumsEveryPageCount + 1;
             if (who == AlbumPrivacy.Pub)
             {
-                totalpage = (int)(num / publicAlbumsEveryPageCount) + 1;
+                totalpage = num / publicAlbumsEveryPageCount + 1;
             }
             FileUtil.writeFileContent("count.txt", "albums num:" + num);
             this.toolStripStatusLabel1.Text = "已获取所有相册名称,开始下载....";
@@ -1221,9 +1214,7 @@ namespace PrineTra
                                 a.name = cc2[0].ToString();
                                 a.count = Int32.Parse(cc3[0].ToString());
 
-                                {
-                                    albums.Add(a);
-                                }
+                                albums.Add(a);
                             }
                         }
                         if (who == AlbumPrivacy.Pub)
@@ -1249,9 +1240,7 @@ namespace PrineTra
                                 a.name = cc2[0].ToString();
                                 a.count = Int32.Parse(cc3[0].ToString());
 
-                                {
-                                    albums.Add(a);
-                                }
+                                albums.Add(a);
                             }
 
                         }
@@ -1311,18 +1300,17 @@ namespace PrineTra
             String content = myGet(a.url);
             int albumCount = a.count;
             //一个相册下得图片是要分页的。每页最多至多20张。
-            int everyPageCount = 20;
 
             // The same rule as the album list: 45 photos at 20 per page gives pages 0, 1 and 2.
             // Public pages use 15 per page and shared albums use 20.
-            int totalpage = (int)(albumCount / everyPageCount) + 1;
+            int totalpage = albumCount / photoEveryPageCount + 1;
             if (who == AlbumPrivacy.Pub)
             {
-                totalpage = (int)(albumCount / publicPhotoEveryPageCount) + 1;
+                totalpage = albumCount / publicPhotoEveryPageCount + 1;
             }
             if (who == AlbumPrivacy.Share)
             {
-                totalpage = (int)(albumCount / sharePhotoEveryPageCount) + 1;
+                totalpage = albumCount / sharePhotoEveryPageCount + 1;
             }
 
             String url = a.url + "?curpage=";
@@ -1426,7 +1414,7 @@ namespace PrineTra
                             // Position counted at 20 per page whatever the album type: page j=1,
                             // match i=0 gives 21. It drives the free-tier cut-off and the status
                             // text.
-                            int currentAlbumItemIndex = (j) * 20 + (i + 1);
+                            int currentAlbumItemIndex = j * photoEveryPageCount + (i + 1);
                             //如果不是注册版本，则不可以继续，只能下载头4个文件
                             if (userType == 0)
                             {
@@ -1560,7 +1548,7 @@ namespace PrineTra
                 request.AllowAutoRedirect = false;
 
 
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse(); ;
+                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
 
                 if (response.Cookies.Count > 0)
                 {
@@ -1602,9 +1590,7 @@ namespace PrineTra
         {
             WebClient myWebClient = new WebClient();
 
-            string pstrStoreFolder = imgURL;
-            string strUrlTemp = imgName;//获得图片名称,通过正则表达式分析可以获得,这里直接根据自己规则定义一个
-            string strStoreURLTemp = localDir + @"\" + strUrlTemp;
+            string localPath = localDir + @"\" + imgName;
             try
             {
 
@@ -1612,16 +1598,16 @@ namespace PrineTra
                 if (isXuChuan)
                 {
                     //已经存在
-                    if (File.Exists(strStoreURLTemp))
+                    if (File.Exists(localPath))
                     {
-                        Console.WriteLine("图片相对路径：{0}", strStoreURLTemp);
+                        Console.WriteLine("图片相对路径：{0}", localPath);
                         return;
                     }
 
                 }
 
-                Console.WriteLine("图片外循URL：" + imgURL + ",绝对路径：" + strStoreURLTemp);
-                myWebClient.DownloadFile(pstrStoreFolder, strStoreURLTemp);
+                Console.WriteLine("图片外循URL：" + imgURL + ",绝对路径：" + localPath);
+                myWebClient.DownloadFile(imgURL, localPath);
 
                 // Successes are logged only for paid tiers. Failures are always logged and counted
                 // in downErrorCount for the end-of-run status.
