@@ -29,7 +29,7 @@ namespace PrineTra
         bool isXuChuan;
         int downErrorCount = 0;
         String AdsUrl;
-        CookieContainer cookecn;
+        CookieContainer cookieContainer;
         String email;
         String pwd;
         String location;
@@ -600,7 +600,7 @@ namespace PrineTra
         public Form1()
         {
             albumsDir = "";
-            cookecn = new CookieContainer();
+            cookieContainer = new CookieContainer();
             email = "";
             pwd = "";
             location = string.Empty;
@@ -1494,7 +1494,7 @@ namespace PrineTra
                 request.Method = "GET";
                 request.KeepAlive = true;
                 request.ContentType = "text/html; charset=utf-8";
-                request.CookieContainer = cookecn;
+                request.CookieContainer = cookieContainer;
                 request.AllowAutoRedirect = true;
 
 
@@ -1504,7 +1504,7 @@ namespace PrineTra
                 // requests carry any session changes.
                 if (response.Cookies.Count > 0)
                 {
-                    this.cookecn.Add(response.Cookies);
+                    this.cookieContainer.Add(response.Cookies);
                     foreach (Cookie c in response.Cookies)
                     {
                         Console.WriteLine(c.Name);
@@ -1542,7 +1542,7 @@ namespace PrineTra
                 request.Method = "GET";
                 request.KeepAlive = true;
                 request.ContentType = "image/jpeg";
-                request.CookieContainer = cookecn;
+                request.CookieContainer = cookieContainer;
                 // Redirects are not followed for images, so a redirect comes back as the response
                 // itself.
                 request.AllowAutoRedirect = false;
@@ -1552,7 +1552,7 @@ namespace PrineTra
 
                 if (response.Cookies.Count > 0)
                 {
-                    this.cookecn.Add(response.Cookies);
+                    this.cookieContainer.Add(response.Cookies);
                 }
                 o = response.GetResponseStream();
                 Console.Write("图片类型");
@@ -1782,7 +1782,7 @@ namespace PrineTra
                     }
                     // These cookies join the container that myGet and myGetImage send with every
                     // request.
-                    cookecn.Add(cookiec);
+                    cookieContainer.Add(cookiec);
                     this.toolStripStatusLabel1.Text = "欢迎用户" + email + "再次光临";
                     tbEmail.Enabled = false;
                     tbPassword.Enabled = false;

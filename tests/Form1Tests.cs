@@ -83,7 +83,7 @@ namespace Tests
             using (Form1 form = LoggedIn())
             {
                 Assert.Equal("200001", Get(form, "ID"));
-                CookieCollection sent = ((CookieContainer)Get(form, "cookecn")).GetCookies(new Uri("http://photo.renren.com/photo/"));
+                CookieCollection sent = ((CookieContainer)Get(form, "cookieContainer")).GetCookies(new Uri("http://photo.renren.com/photo/"));
                 Assert.Equal("200001", sent["id"].Value);
                 Assert.NotNull(sent["t"]);
                 Assert.Equal("zhang@example.com", File.ReadAllText(Path.Combine(Here, "cache.txt")));
