@@ -35,7 +35,7 @@ namespace PrineTra
         String location;
         Thread oThread;
         Thread adsThread;
-        int timemillions;
+        int pauseSeconds;
         String RenVersion;
         int userType;
         int LienceID;
@@ -84,7 +84,7 @@ namespace PrineTra
         private System.Windows.Forms.Label label4;
         private System.Windows.Forms.TextBox tBDir;
         private System.Windows.Forms.Label label5;
-        private System.Windows.Forms.TextBox tBtimemillions;
+        private System.Windows.Forms.TextBox tBPauseSeconds;
         private System.Windows.Forms.TextBox tBFriendID;
         private System.Windows.Forms.Label label6;
         private System.Windows.Forms.Button btnReset;
@@ -125,7 +125,7 @@ namespace PrineTra
             this.label4 = new System.Windows.Forms.Label();
             this.tBDir = new System.Windows.Forms.TextBox();
             this.label5 = new System.Windows.Forms.Label();
-            this.tBtimemillions = new System.Windows.Forms.TextBox();
+            this.tBPauseSeconds = new System.Windows.Forms.TextBox();
             this.tBFriendID = new System.Windows.Forms.TextBox();
             this.label6 = new System.Windows.Forms.Label();
             this.groupBoxLogin = new System.Windows.Forms.GroupBox();
@@ -209,7 +209,7 @@ namespace PrineTra
             this.groupBox2.Controls.Add(this.label4);
             this.groupBox2.Controls.Add(this.tBDir);
             this.groupBox2.Controls.Add(this.label5);
-            this.groupBox2.Controls.Add(this.tBtimemillions);
+            this.groupBox2.Controls.Add(this.tBPauseSeconds);
             this.groupBox2.Controls.Add(this.tBFriendID);
             this.groupBox2.Controls.Add(this.label6);
             this.groupBox2.Location = new System.Drawing.Point(14, 107);
@@ -398,14 +398,14 @@ namespace PrineTra
             this.label5.TabIndex = 30;
             this.label5.Text = "朋友/主页ID：";
             // 
-            // tBtimemillions
+            // tBPauseSeconds
             // 
-            this.tBtimemillions.AccessibleDescription = "退让秒数";
-            this.tBtimemillions.Location = new System.Drawing.Point(77, 21);
-            this.tBtimemillions.Name = "tBtimemillions";
-            this.tBtimemillions.Size = new System.Drawing.Size(81, 21);
-            this.tBtimemillions.TabIndex = 26;
-            this.tBtimemillions.Text = "1";
+            this.tBPauseSeconds.AccessibleDescription = "退让秒数";
+            this.tBPauseSeconds.Location = new System.Drawing.Point(77, 21);
+            this.tBPauseSeconds.Name = "tBPauseSeconds";
+            this.tBPauseSeconds.Size = new System.Drawing.Size(81, 21);
+            this.tBPauseSeconds.TabIndex = 26;
+            this.tBPauseSeconds.Text = "1";
             // 
             // tBFriendID
             // 
@@ -683,7 +683,7 @@ namespace PrineTra
                 this.groupBox1.Text += "   许可证ID:" + LienceID;
             }
 
-            timemillions = 1;
+            pauseSeconds = 1;
 
             ID = "";
             FriendID = "";
@@ -821,11 +821,11 @@ namespace PrineTra
             }
             // An empty pause field keeps the previous value, which starts at 1. Non-numeric text
             // rejects the whole start. Negative numbers are accepted.
-            if (tBtimemillions.Text != null && tBtimemillions.Text.Trim() != "")
+            if (tBPauseSeconds.Text != null && tBPauseSeconds.Text.Trim() != "")
             {
                 try
                 {
-                    timemillions = Int32.Parse(tBtimemillions.Text.Trim());
+                    pauseSeconds = Int32.Parse(tBPauseSeconds.Text.Trim());
                 }
                 catch (Exception)
                 {
@@ -1388,26 +1388,26 @@ namespace PrineTra
                                 return;
                             }
 
-                            // The pause is in seconds despite the field name: 3 means
-                            // Thread.Sleep(3000). The free tier waits at least 1 s. Other tiers
-                            // skip the pause when the value is 0 or negative.
+                            // The pause is in seconds: 3 means Thread.Sleep(3000). The free
+                            // tier waits at least 1 s. Other tiers skip the pause when the value
+                            // is 0 or negative.
                             if (userType == 0)
                             {
                                 //退让参数为0，自己主页的相册也要退让参数最小为1秒
-                                if (timemillions <= 0)
+                                if (pauseSeconds <= 0)
                                 {
                                     Thread.Sleep(1000);
                                 }
                                 else
                                 {
-                                    Thread.Sleep(timemillions * 1000);
+                                    Thread.Sleep(pauseSeconds * 1000);
                                 }
                             }
                             else
                             {
-                                if (timemillions > 0)
+                                if (pauseSeconds > 0)
                                 {
-                                    Thread.Sleep(timemillions * 1000);
+                                    Thread.Sleep(pauseSeconds * 1000);
                                 }
                             }
 
