@@ -71,7 +71,7 @@ namespace PrineTra
         private System.Windows.Forms.Panel panel6;
         private System.Windows.Forms.Button btGetAlbumsNames;
         private System.Windows.Forms.Button btStart;
-        private System.Windows.Forms.Button btPass;
+        private System.Windows.Forms.Button btPause;
         private System.Windows.Forms.Button btStop;
         private System.Windows.Forms.Panel panel2;
         private System.Windows.Forms.RadioButton radioShare;
@@ -112,7 +112,7 @@ namespace PrineTra
             this.panel6 = new System.Windows.Forms.Panel();
             this.btGetAlbumsNames = new System.Windows.Forms.Button();
             this.btStart = new System.Windows.Forms.Button();
-            this.btPass = new System.Windows.Forms.Button();
+            this.btPause = new System.Windows.Forms.Button();
             this.btStop = new System.Windows.Forms.Button();
             this.panel2 = new System.Windows.Forms.Panel();
             this.radioShare = new System.Windows.Forms.RadioButton();
@@ -240,7 +240,7 @@ namespace PrineTra
             // 
             this.panel6.Controls.Add(this.btGetAlbumsNames);
             this.panel6.Controls.Add(this.btStart);
-            this.panel6.Controls.Add(this.btPass);
+            this.panel6.Controls.Add(this.btPause);
             this.panel6.Controls.Add(this.btStop);
             this.panel6.Location = new System.Drawing.Point(14, 218);
             this.panel6.Name = "panel6";
@@ -267,15 +267,15 @@ namespace PrineTra
             this.btStart.UseVisualStyleBackColor = true;
             this.btStart.Click += new System.EventHandler(this.btStart_Click);
             // 
-            // btPass
+            // btPause
             // 
-            this.btPass.Location = new System.Drawing.Point(205, 15);
-            this.btPass.Name = "btPass";
-            this.btPass.Size = new System.Drawing.Size(75, 23);
-            this.btPass.TabIndex = 22;
-            this.btPass.Text = "暂停";
-            this.btPass.UseVisualStyleBackColor = true;
-            this.btPass.Click += new System.EventHandler(this.btPass_Click);
+            this.btPause.Location = new System.Drawing.Point(205, 15);
+            this.btPause.Name = "btPause";
+            this.btPause.Size = new System.Drawing.Size(75, 23);
+            this.btPause.TabIndex = 22;
+            this.btPause.Text = "暂停";
+            this.btPause.UseVisualStyleBackColor = true;
+            this.btPause.Click += new System.EventHandler(this.btPause_Click);
             // 
             // btStop
             // 
@@ -700,7 +700,7 @@ namespace PrineTra
             //按钮重置
             btStart.Enabled = true;
             btStop.Enabled = false;
-            btPass.Enabled = false;
+            btPause.Enabled = false;
 
 
             this.downErrorCount = 0;
@@ -723,8 +723,8 @@ namespace PrineTra
 
             //系统工具条重置
             this.btStart.Enabled = true;
-            this.btPass.Enabled = false;
-            this.btPass.Text = "暂停";
+            this.btPause.Enabled = false;
+            this.btPause.Text = "暂停";
             this.btStop.Enabled = false;
 
             adsThread = new Thread(new ParameterizedThreadStart(this.BeginAdsThread));
@@ -777,13 +777,13 @@ namespace PrineTra
                 btStop.Enabled = false;
             }
 
-            if (btPass.InvokeRequired)
+            if (btPause.InvokeRequired)
             {
                 this.Invoke(new resetDelegate(reset));
             }
             else
             {
-                btPass.Enabled = false;
+                btPause.Enabled = false;
             }
 
         }
@@ -875,8 +875,8 @@ namespace PrineTra
 
             btStart.Enabled = true;
             btStop.Enabled = false;
-            btPass.Enabled = false;
-            btPass.Text = @"暂停";
+            btPause.Enabled = false;
+            btPause.Text = @"暂停";
             this.toolStripStatusLabel1.Text = "任务已经停止。";
         }
         #endregion
@@ -1008,7 +1008,7 @@ namespace PrineTra
                 {
                     btStart.Enabled = false;
                     btStop.Enabled = true;
-                    btPass.Enabled = true;
+                    btPause.Enabled = true;
                     oThread.Start(myAlbums);
                 }
             }
@@ -1033,8 +1033,8 @@ namespace PrineTra
                     }
                     btStart.Enabled = false;
                     btStop.Enabled = true;
-                    btPass.Enabled = true;
-                    btPass.Text = "暂停";
+                    btPause.Enabled = true;
+                    btPause.Text = "暂停";
                     oThread.Start(downAlbums);
                 }
                 else
@@ -1655,7 +1655,7 @@ namespace PrineTra
         }
 
 
-        private void btPass_Click(object sender, EventArgs e)
+        private void btPause_Click(object sender, EventArgs e)
         {
             Button b = (Button)sender;
             // The button's label is the pause state: "暂停" suspends and "恢复" resumes. Renaming
@@ -1672,7 +1672,7 @@ namespace PrineTra
                 catch (Exception)
                 {
                 }
-                this.btPass.Text = "恢复";
+                this.btPause.Text = "恢复";
                 this.btStart.Enabled = false;
                 this.btStop.Enabled = true;
                 this.toolStripStatusLabel1.Text = "任务进程被暂时挂起。";
@@ -1689,7 +1689,7 @@ namespace PrineTra
                 catch (Exception)
                 {
                 }
-                this.btPass.Text = "暂停";
+                this.btPause.Text = "暂停";
                 this.btStart.Enabled = false;
                 this.btStop.Enabled = true;
                 this.toolStripStatusLabel1.Text = "任务进程已经恢复。";

@@ -220,21 +220,21 @@ namespace Tests
                 Click(form, "btGetAlbumsNames_Click");
                 Click(form, "btStart_Click");
 
-                Click(form, "btPass_Click", "btPass");
+                Click(form, "btPause_Click", "btPause");
                 Until(() => (Worker(form).ThreadState & ThreadState.Suspended) != 0);
-                Assert.Equal("恢复", Text(form, "btPass"));
+                Assert.Equal("恢复", Text(form, "btPause"));
                 Assert.Equal("任务进程被暂时挂起。", Status(form));
 
-                Click(form, "btPass_Click", "btPass");
+                Click(form, "btPause_Click", "btPause");
                 Until(() => (Worker(form).ThreadState & ThreadState.Suspended) == 0);
-                Assert.Equal("暂停", Text(form, "btPass"));
+                Assert.Equal("暂停", Text(form, "btPause"));
                 Assert.Equal("任务进程已经恢复。", Status(form));
 
                 Click(form, "btStop_Click");
                 Until(() => !Worker(form).IsAlive);
                 Assert.True(((Button)Get(form, "btStart")).Enabled);
                 Assert.False(((Button)Get(form, "btStop")).Enabled);
-                Assert.False(((Button)Get(form, "btPass")).Enabled);
+                Assert.False(((Button)Get(form, "btPause")).Enabled);
                 Assert.Equal("任务已经停止。", Status(form));
             }
         }
