@@ -788,7 +788,7 @@ namespace PrineTra
 
         }
 
-        private bool init2()
+        private bool readInputs()
         {
 
             if (tbEmail.Text != null && tbEmail.Text.Trim() != "")
@@ -983,7 +983,7 @@ namespace PrineTra
 
         private void btStart_Click(object sender, EventArgs e)
         {
-            if (init2() == false)
+            if (readInputs() == false)
             {
                 return;
             }
@@ -1706,9 +1706,9 @@ namespace PrineTra
                 Refresh();
                 ID = "";
                 ListViewalbumsnames.Items.Clear();
-                // init2 also checks the download folder and the pause value, so login fails until
-                // those are valid too.
-                if (init2() == false)
+                // readInputs also checks the download folder and the pause value, so login fails
+                // until those are valid too.
+                if (readInputs() == false)
                 {
                     return;
                 }

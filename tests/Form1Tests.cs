@@ -182,7 +182,7 @@ namespace Tests
             {
                 SetText(form, "tBDir", dir);
                 Click(form, "btGetAlbumsNames_Click");
-                Call(form, "init2");
+                Call(form, "readInputs");
                 IWebProxy site = WebRequest.DefaultWebProxy;
                 WebRequest.DefaultWebProxy = new PagesFail();
                 try
