@@ -33,7 +33,7 @@ namespace PrineTra
         String email;
         String pwd;
         String location;
-        Thread oThread;
+        Thread downloadThread;
         Thread adsThread;
         int pauseSeconds;
         String RenVersion;
@@ -855,18 +855,18 @@ namespace PrineTra
 
         private void btStop_Click(object sender, EventArgs e)
         {
-            // Before the first download oThread is null. The exception is swallowed and the
+            // Before the first download downloadThread is null. The exception is swallowed and the
             // buttons are still reset.
             try
             {
-                if (oThread.IsAlive)
+                if (downloadThread.IsAlive)
                 {
                     // A suspended thread can't be aborted, so a paused download is resumed first.
-                    if ((oThread.ThreadState & System.Threading.ThreadState.Suspended) != 0)
+                    if ((downloadThread.ThreadState & System.Threading.ThreadState.Suspended) != 0)
                     {
-                        oThread.Resume();
+                        downloadThread.Resume();
                     }
-                    oThread.Abort();
+                    downloadThread.Abort();
                 }
             }
             catch (Exception)
@@ -990,7 +990,7 @@ namespace PrineTra
 
 
 
-            oThread = new Thread(new ParameterizedThreadStart(this.BeginDownLoadAlbums));
+            downloadThread = new Thread(new ParameterizedThreadStart(this.BeginDownLoadAlbums));
             // Read by the worker in saveNetImg for the whole run.
             if (this.radioXuChuan.Checked)
             {
@@ -1009,7 +1009,7 @@ namespace PrineTra
                     btStart.Enabled = false;
                     btStop.Enabled = true;
                     btPause.Enabled = true;
-                    oThread.Start(myAlbums);
+                    downloadThread.Start(myAlbums);
                 }
             }
             else
@@ -1035,7 +1035,7 @@ namespace PrineTra
                     btStop.Enabled = true;
                     btPause.Enabled = true;
                     btPause.Text = "暂停";
-                    oThread.Start(downAlbums);
+                    downloadThread.Start(downAlbums);
                 }
                 else
                 {
@@ -1664,9 +1664,9 @@ namespace PrineTra
             {
                 try
                 {
-                    if (oThread.IsAlive)
+                    if (downloadThread.IsAlive)
                     {
-                        oThread.Suspend();
+                        downloadThread.Suspend();
                     }
                 }
                 catch (Exception)
@@ -1681,9 +1681,9 @@ namespace PrineTra
             {
                 try
                 {
-                    if (oThread.IsAlive)
+                    if (downloadThread.IsAlive)
                     {
-                        oThread.Resume();
+                        downloadThread.Resume();
                     }
                 }
                 catch (Exception)
@@ -1823,7 +1823,7 @@ namespace PrineTra
                 }
 
                 //启动准备
-                if (oThread != null && oThread.IsAlive)
+                if (downloadThread != null && downloadThread.IsAlive)
                 {
                     btStop_Click(sender, e);
                 }

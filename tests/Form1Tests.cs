@@ -31,7 +31,7 @@ namespace Tests
 
         private static Thread Worker(Form1 form)
         {
-            return (Thread)Get(form, "oThread");
+            return (Thread)Get(form, "downloadThread");
         }
 
         private static String NewFolder()
