@@ -891,7 +891,7 @@ namespace PrineTra
             if (ID != null && ID.Trim() != "")
             {
 
-                String url = this.getPhotosURL(AlbumPrivacy.MySelf);
+                String url = this.getAlbumProfileURL(AlbumPrivacy.MySelf);
                 String content = myGet(url);
 
 
@@ -901,7 +901,7 @@ namespace PrineTra
                     /*获取相册名*/
                     if (this.radioSelf.Checked)
                     {
-                        url = this.getPhotosURL(AlbumPrivacy.MySelf);
+                        url = this.getAlbumProfileURL(AlbumPrivacy.MySelf);
                         content = myGet(url);
                         myAlbums = this.getUserAlbums(content, AlbumPrivacy.MySelf);
                     }
@@ -916,7 +916,7 @@ namespace PrineTra
                             MessageBox.Show("请输入朋友的人人ID");
                             return;
                         }
-                        url = this.getPhotosURL(AlbumPrivacy.Friend);
+                        url = this.getAlbumProfileURL(AlbumPrivacy.Friend);
                         content = myGet(url);
                         myAlbums = this.getUserAlbums(content, AlbumPrivacy.Friend);
                     }
@@ -931,14 +931,14 @@ namespace PrineTra
                             MessageBox.Show("请输入公共主页的ID。公共主页的地址应类似于：http://page.renren.com/examplepage");
                             return;
                         }
-                        url = this.getPhotosURL(AlbumPrivacy.Pub);
+                        url = this.getAlbumProfileURL(AlbumPrivacy.Pub);
                         content = myGet(url);
                         myAlbums = this.getUserAlbums(content, AlbumPrivacy.Pub);
                     }
                     else if (this.radioShare.Checked)
                     {
-                        // Shared albums are fetched straight from the entered URL; getPhotosURL
-                        // has no case for them.
+                        // Shared albums are fetched straight from the entered URL;
+                        // getAlbumProfileURL has no case for them.
                         if (!this.tbShareURL.Text.Trim().Equals(""))
                         {
                             myAlbums = this.getUserShareAlbums(this.tbShareURL.Text.Trim(), AlbumPrivacy.Share);
@@ -1464,7 +1464,7 @@ namespace PrineTra
             return url;
         }
 
-        private String getPhotosURL(AlbumPrivacy who)
+        private String getAlbumProfileURL(AlbumPrivacy who)
         {
             String ret = null;
             if (who == AlbumPrivacy.MySelf)
