@@ -18,7 +18,7 @@ namespace PrineTra
         /// <summary>
         /// 记住的账号，没有时为""
         /// </summary>
-        public static String getRemeberUser()
+        public static String getRememberUser()
         {
             if (!File.Exists(cacheFile))
             {
@@ -27,7 +27,7 @@ namespace PrineTra
             return File.ReadAllText(cacheFile).Trim();
         }
 
-        public static void setRemeberUser(String email)
+        public static void setRememberUser(String email)
         {
             File.WriteAllText(cacheFile, email);
         }

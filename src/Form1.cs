@@ -693,7 +693,7 @@ namespace PrineTra
 
 
             //用户名和密码重置
-            tbEmail.Text = FileUtil.getRemeberUser();
+            tbEmail.Text = FileUtil.getRememberUser();
             checkRememberMe.Checked = true;
             tbPassword.Text = "";
 
@@ -1724,11 +1724,11 @@ namespace PrineTra
                     this.ID = id.ToString();
                     if (checkRememberMe.Checked)
                     {
-                        FileUtil.setRemeberUser(email);
+                        FileUtil.setRememberUser(email);
                     }
                     else
                     {
-                        FileUtil.setRemeberUser("");
+                        FileUtil.setRememberUser("");
                     }
                 }
                 else
