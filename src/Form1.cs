@@ -855,8 +855,8 @@ namespace PrineTra
 
         private void btStop_Click(object sender, EventArgs e)
         {
-            // Before the first download downloadThread is null. The exception is swallowed and the
-            // buttons are still reset.
+            // Before the first download downloadThread is null. The exception is swallowed and
+            // the buttons are still reset.
             try
             {
                 if (downloadThread.IsAlive)
